@@ -55,6 +55,8 @@ namespace bispantree
                         else
                             Console.WriteLine("LS solution improved by BnB");
                     Console.WriteLine(oracle.Front.All);
+                    if (!Graph.BatchMode)
+                        oracle.Front.RunForm();
 
                     N2 = oracle.Front.All.Count;
                 }

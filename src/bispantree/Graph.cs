@@ -62,7 +62,7 @@ namespace bispantree {
                 Console.WriteLine("An IO Exception has been thrown!");
                 Console.WriteLine(e.ToString());
                 Console.ReadLine();
-                return;
+                Environment.Exit(1);
             }
 
 			Initialize();

@@ -117,19 +117,36 @@ namespace bispantree
     /// Provides the cocycle of <paramref name="edge"/>
     /// </summary>
     /// <param name="edge">An edge of the forest</param>
-    /// <returns>All edges of the forest in direct connection with <paramref name="edge"/></returns>
+    /// <returns>All edges of the graph that join the two parts into which the forest falls without <paramref name="edge"/></returns>
     public IEnumerable<Edge> Cocycle(Edge edge) // WITHOUT ITSELF
     {
-      foreach(Adjacent n in this.adjacent[edge.Node1])
+      int[] side = new int[this.graph.NumberOfNodes];
+      Mark(side, edge.Node1, 1, edge);
+      Mark(side, edge.Node2, 2, edge);
+      foreach(Edge h in this.graph.Edges)
       {
-        if(n.OriginalEdge != edge)
-          yield return n.OriginalEdge;
+        if(h != edge && side[h.Node1] * side[h.Node2] == 2)
+          yield return h;
       }
-      foreach(Adjacent n in this.adjacent[edge.Node2])
-      {
-        if(n.OriginalEdge != edge)
-          yield return n.OriginalEdge;
-      }
+    }
+    
+    /// <summary>
+    /// Gives <paramref name="label"/> to every node that the forest joins to <paramref name="node"/> without <paramref name="edge"/>
+    /// </summary>
+    void Mark(int[] side, int node, int label, Edge edge)
+    {
+      Stack<int> stack = new Stack<int>();
+      side[node] = label;
+      stack.Push(node);
+      while (stack.Count > 0)
+        foreach(Adjacent n in this.adjacent[stack.Pop()])
+        {
+          if (n.OriginalEdge != edge && side[n.To] == 0)
+          {
+            side[n.To] = label;
+            stack.Push(n.To);
+          }
+        }
     }
     
     /// <summary>
@@ -163,7 +180,11 @@ namespace bispantree
         foreach(Adjacent e in this.adjacent[node])
         {
           if (!visited[e.To])
-            stack1.AddLast(new PathTo(e.To, new List<Edge>(pathTo.Edges)));
+          {
+            List<Edge> edges = new List<Edge>(pathTo.Edges);
+            edges.Add(e.OriginalEdge);
+            stack1.AddLast(new PathTo(e.To, edges));
+          }
         }
       }
 
@@ -182,7 +203,11 @@ namespace bispantree
         foreach(Adjacent e in this.adjacent[node])
         {
           if (!visited[e.To])
-            stack2.AddLast(new PathTo(e.To, new List<Edge>(pathTo.Edges)));
+          {
+            List<Edge> edges = new List<Edge>(pathTo.Edges);
+            edges.Add(e.OriginalEdge);
+            stack2.AddLast(new PathTo(e.To, edges));
+          }
         }
         
       }

@@ -159,7 +159,7 @@ namespace Pareto
     {
       get
       {
-        for (var n = this.First; n.Next != null; n = n.Next)
+        for (var n = this.First; n != null && n.Next != null; n = n.Next)
         {
           if (n.Value.v1 >= n.Next.Value.v1) return false;
           if (n.Value.v2 <= n.Next.Value.v2) return false;
@@ -233,6 +233,7 @@ namespace Pareto
         //nadir = { y : (y1,y2+1) dominates z for any z in the sup-sup front }
         //(using the sup front seems valid but the sup-sup front is larger)
         Nadir = new BaseFront<Point>();
+        if (Supported.Count == 1) return;   // one point best in both costs: nothing left to improve
         
         var tAll = All.First;
         var tSup = Supported.First;
