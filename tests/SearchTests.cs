@@ -58,6 +58,11 @@ namespace bispantree.Tests
             Assert.True(ClauseOf(Clause.True, Clause.True, Clause.False, Clause.False).isAnInstanceOf(a));
             Assert.False(ClauseOf(Clause.True, Clause.False, Clause.False, Clause.False).isAnInstanceOf(a));
 
+            Family f = new Family();
+            f.Add(ClauseOf(Clause.True, Clause.Free), new Literal(0, true));
+            Assert.True(ClauseOf(Clause.False, Clause.True).isSubsumedBy(f));
+            Assert.False(new Clause(2).isSubsumedBy(f));
+
             a.setFreeVariablesTo(true);
             Assert.Equal("[+0+1-2+3]", a.ToString());
             Assert.True(a.isInstantiated());
@@ -73,6 +78,9 @@ namespace bispantree.Tests
             Assert.Equal("[+0-2]", c.ToString());
             c[1] = Clause.True;
             Assert.True(c.isInstantiated());
+
+            c.RemoveVariables(ClauseOf(Clause.False, Clause.Free, Clause.Free));
+            Assert.Equal("[+0+1-2]", c.ToString());
         }
     }
 }

@@ -288,7 +288,7 @@ namespace Search
         c[m.literal.Index] = Clause.Not(c[m.literal.Index]);
       }
       
-      return c.isAnInstanceOf(this);
+      return this.isAnInstanceOf(c);
     }
     
     public int notIn(Clause c)
@@ -369,7 +369,8 @@ namespace Search
     {
       if (edgesToRemove.isEmpty()) return;
       int c = 0;
-      while (edgesToRemove[c] != Clause.BoolVar.True) ++c; // first removed variable
+      while (c < _size && edgesToRemove[c] != Clause.BoolVar.True) ++c; // first removed variable
+      if (c == _size) return;
       if (_bits[c] != Clause.BoolVar.Free)
         _nbInstantiated--;
       int o = c; //current overwriting index
