@@ -88,7 +88,7 @@ namespace bispantree
             defaultComponents = new int[nbNodes];
             for (int i = 0; i < nbNodes; i++)
                 defaultComponents[i] = -1;
-            if (u.isEmpty())   // the search begin at the __papa node
+            if (u.isEmpty())   // the search begin at the root node
                 return;
             nbForbidden = 0;
             foreach (Edge e in graph.Edges)

@@ -274,7 +274,7 @@ namespace Pareto {
 				status.Panels.Add(statusPanel2);
 				status.SizingGrip = false;
 				// 
-				// trackingForm
+				// FrontForm
 				// 
 				ClientSize = new System.Drawing.Size(500, 520);
 				Name = "FrontForm";
@@ -407,9 +407,9 @@ namespace Pareto {
                 front = ((PartialFront)u).Front;
             else
                 front = new Front(this.front.All, u);
-            bool _return = front.IsDominatedBy(this.front);
+            bool dominated = front.IsDominatedBy(this.front);
             Debug.Assert(this.front.Ok);
-            return _return;
+            return dominated;
 		}
 
 		override public int NumberOfVariables {

@@ -91,12 +91,12 @@ namespace Search
 
 		void obstacle(Clause u, out Clause S)
 		{
-			Stack stownFlags = new Stack();
+			Stack instantiatedVariables = new Stack();
 
 			for (int i = 0; i < _nbVar; i++)
 			{
 				if (u.isInstantiated(i))
-					stownFlags.Push(i);
+					instantiatedVariables.Push(i);
 			}
 
 			if (!_oracle.isDominated(u))
@@ -106,13 +106,13 @@ namespace Search
 					int i = _oracle.Instantiate(u);
 					if (_oracle.isDominated(u))
 						break;
-					stownFlags.Push(i);
+					instantiatedVariables.Push(i);
 				}
 			}
 			S = new Clause(u);
-			while (stownFlags.Count > 0)
+			while (instantiatedVariables.Count > 0)
 			{
-				int i = (int)(stownFlags.Pop());
+				int i = (int)(instantiatedVariables.Pop());
 
 				_oracle.TryToDeinstantiate(ref S, i);
 			}

@@ -174,9 +174,9 @@ namespace bispantree {
 					sortedLists.Add(new SavedList(1 - minWeight, arcs));
 				}
 				weight1 = minWeight;
-				Edge swapArcY = arcs[swap];
+				Edge swapArc = arcs[swap];
 				arcs[swap] = arcs[swap + 1];
-				arcs[swap + 1] = swapArcY;
+				arcs[swap + 1] = swapArc;
 			}
 			if (Verbose)
                 Console.Write(BatchMode ? "{0} " : "{0} presorted orderings of arcs\n", sortedLists.Count);             
