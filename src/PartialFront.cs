@@ -26,7 +26,7 @@ namespace Pareto
 
         public PartialFront NewDescendant(int index, bool value)
         {
-            PartialFront u = new PartialFront((Clause)this);
+            PartialFront u = new PartialFront(this);
             Clause.BoolVar b = (value) ? Clause.BoolVar.True : Clause.BoolVar.False;
             u[index] = b;
             IBicriteriaProblem problem = front.Problem.Clone(u, index, value);

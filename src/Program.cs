@@ -25,7 +25,7 @@ namespace bispantree
                 int N2 = 0, N1 = 0;
                 do
                 {
-                    DateTime startTime, newTime;
+                    DateTime startTime;
 
                     startTime = DateTime.Now;
 

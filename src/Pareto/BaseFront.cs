@@ -39,8 +39,7 @@ namespace Pareto
       double width = b.v2 - a.v2;
       double height = a.v1 - b.v1;
       double total = height + width;
-      double weight = width / total;
-      return weight;
+      return width / total;
     }
     
     public static Point GetNadir(LinkedListNode<T> node)
@@ -141,7 +140,7 @@ namespace Pareto
       }
       while (t2 != null) //Add the remaining objects of list
       {
-        var t = this.AddLast(t2.Value);
+        this.AddLast(t2.Value);
         t2 = t2.Next;
       }
       t1 = this.First;

@@ -139,7 +139,7 @@ namespace Pareto {
 
 			// One point only
 			if (Count <= 1) {
-				if ((nadir != null) && ((Point)current.Value <= nadir.Value))
+				if ((nadir != null) && (current.Value <= nadir.Value))
 					front.Add(current.Value);
 				return true;
 			}
@@ -177,7 +177,7 @@ namespace Pareto {
 				// case 1
 				long k = (current.Next.Value.v1 - current.Value.v1) * (nadir.Value.v2 - current.Value.v2) - (current.Next.Value.v2 - current.Value.v2) * (nadir.Value.v1 - current.Value.v1);
 				if (k >= 0) {
-					if ((Point)current.Value <= nadir.Value)
+					if (current.Value <= nadir.Value)
 						front.Add(current.Value);
 					return false;
 				}

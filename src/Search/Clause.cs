@@ -97,7 +97,7 @@ namespace Search
     public static BoolVar Not(BoolVar b)
     {
       Debug.Assert(b != Free);
-      return (BoolVar) (b==True ? False : True);
+      return b==True ? False : True;
     }
     
     /// <summary>
@@ -159,7 +159,7 @@ namespace Search
     public void setFreeVariablesTo(bool v)
     {
       if (this.isInstantiated()) return;
-      Clause.BoolVar gval = (Clause.BoolVar) (v ? Clause.BoolVar.True : Clause.BoolVar.False);
+      Clause.BoolVar gval = v ? Clause.BoolVar.True : Clause.BoolVar.False;
       this._nbInstantiated = this._size;
       for (int j=0; j<this._size; j++)
       {
@@ -331,7 +331,7 @@ namespace Search
     
     public override string ToString ()
     {
-      string s = new String('[',1);
+      string s = "[";
       for (int i=0; i<this._size; i++)
       {
         if (this.isInstantiated(i)) s += (this[i]!=Clause.BoolVar.True ? "-" : "+") + i.ToString();

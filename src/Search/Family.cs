@@ -47,7 +47,7 @@ namespace Search
 
 		public override String ToString()
 		{
-			String s = '{'.ToString();
+			String s = "{";
 			foreach(Member m in this)
 			{
 				s += m.ToString();
@@ -69,7 +69,7 @@ namespace Search
 			}
 			public override String ToString()
 			{
-				return '{'.ToString() + clause.ToString() + ','.ToString() + literal.ToString() + '}';
+				return "{" + clause.ToString() + "," + literal.ToString() + "}";
 			}
 		}
 	}
