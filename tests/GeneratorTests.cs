@@ -53,6 +53,19 @@ namespace bispantree.Tests
         }
 
         [Fact]
+        public void BifrontWithRandomCostKeepsTheZonesApartWhenTheFirstCostIsLower()
+        {
+            Graph graph = new Graph(new BifrontGenerator(new GridGenerator(3) { Rnd = new Random(14) }) { RandomCost = true });
+            int a = 3 * 3 + 2;
+
+            foreach (Edge e in new[] { graph.GetEdge(a - 3, a - 1), graph.GetEdge(a - 2, a - 1), graph.GetEdge(a - 3, a - 2) })
+            {
+                Assert.True(e.Cost.v1 >= 0);
+                Assert.True(e.Cost.v2 >= 0);
+            }
+        }
+
+        [Fact]
         public void BranchAndBoundFindsTheFrontOfEverySpanningTree()
         {
             Graph graph = new Graph(new GridGenerator(3) { Rnd = new Random(4) });

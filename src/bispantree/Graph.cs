@@ -416,7 +416,7 @@ namespace bispantree {
         public override int Generates(out List<Edge> arcs) {
 			BicriteriaSpanningTree problem = new BicriteriaSpanningTree(baseGraph);
             Pareto.Solution s = problem.ComputeWeightedCost(0);
-            int d = (int)((s.v1 - s.v2) * 0.3);
+            int d = (int)(Math.Abs(s.v1 - s.v2) * 0.3);
             arcs = new List<Edge>(baseGraph.Edges);
             int a = baseGraph.NumberOfNodes + 2;
 
